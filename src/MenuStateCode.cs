@@ -1,0 +1,9 @@
+namespace BrandNewUI
+{
+	public enum MenuStateCode
+	{
+		CreateGame,
+		Loading,
+		Lobby
+	}
+}

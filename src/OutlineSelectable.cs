@@ -1,0 +1,6 @@
+namespace BrandNewUI
+{
+	public class OutlineSelectable : CustomSelectable
+	{
+	}
+}

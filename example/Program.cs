@@ -14,15 +14,14 @@ using Transport;
 using static BrandNewUI.LobbyServerList;
 
 /// <summary>
-/// Does Unity's part for the main menu: loads the scene, then reads commands, one a line, and runs a
-/// frame after each.
+/// Does Unity's part for the main menu: loads the scene, then runs a frame after each command read.
 /// </summary>
 public static class Program
 {
 	private const BindingFlags k_Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
 	/// <summary>
-	/// The menu scene: the stand-in makes the placeholders, this adds what the scene holds beside them.
+	/// The stand-in makes the scene's placeholders; this adds what the scene holds beside them.
 	/// </summary>
 	public static MainMenuManager LoadScene()
 	{
@@ -53,44 +52,48 @@ public static class Program
 	{
 		var manager = LoadScene();
 		manager.OnStartGame += config => Console.WriteLine(Describe(config));
-		var screens = new[] { (MainMenuUIBehaviour)Field(manager, "m_CreateGame"), (MainMenuUIBehaviour)Field(manager, "m_Loading") };
-		Console.WriteLine("commands: steam on NAME | steam off | new | load NAME MODE VISIBILITY FF PROGRESS | click FIELD"
-			+ " | type FIELD TEXT | eye | key ACTION TYPE | wait SECONDS | show | line ID");
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
-			var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			var seconds = 0f;
 			try
 			{
-				seconds = Run(manager, screens.FirstOrDefault(s => s.gameObject.activeSelf), words);
+				seconds = Run(manager, Screens(manager).FirstOrDefault(s => s.gameObject.activeSelf), line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
 			}
 			catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
 			{
 				Console.WriteLine("cannot read: " + line);
 			}
-			Frame(screens, seconds);
+			Frame(manager, seconds);
 		}
 	}
 
-	private static void Frame(IEnumerable<MainMenuUIBehaviour> screens, float seconds)
+	public static void Frame(MainMenuManager manager, float seconds)
 	{
 		UnityEngine.Time.deltaTime = seconds;
-		foreach (var screen in screens.Where(s => s.gameObject.activeSelf).ToList())
+		foreach (var screen in Screens(manager).Where(s => s.gameObject.activeSelf).ToList())
 			screen.gameObject.SendMessage("Update");
 	}
 
-	/// <summary>
-	/// Returns the length of the frame that follows the command.
-	/// </summary>
+	public static void Steam(string name)
+	{
+		SteamManager.Initialized = SteamUser.LoggedOn = name != null;
+		SteamFriends.PersonaName = name;
+	}
+
+	private static MainMenuUIBehaviour[] Screens(MainMenuManager manager)
+	{
+		return new[] { (MainMenuUIBehaviour)Field(manager, "m_CreateGame"), (MainMenuUIBehaviour)Field(manager, "m_Loading") };
+	}
+
 	private static float Run(MainMenuManager manager, MainMenuUIBehaviour shown, string[] words)
 	{
 		var createGame = (CreateGame)Field(manager, "m_CreateGame");
+		var widget = words.Length > 1 && shown != null ? Field(shown, words[1]) : null;
 		switch (words[0])
 		{
 			case "steam":
-				SteamManager.Initialized = SteamUser.LoggedOn = words[1] == "on";
-				SteamFriends.PersonaName = words[1] == "on" ? words[2] : string.Empty;
+				Steam(words[1] == "on" ? words[2] : null);
 				break;
 			case "new":
 				createGame.ClearData();
@@ -102,24 +105,17 @@ public static class Program
 					new Dictionary<PlayerId, CharacterSelectedInfo>(), DateTime.Now, new PlayerId(), words[1] + ".sav", int.Parse(words[5])));
 				manager.ChangeState(MenuStateCode.CreateGame);
 				break;
-			case "click":
-				var widget = Widget(shown, words[1]);
-				if (widget is KeyHint hint)
-					hint.Click();
-				else if (widget is CustomSelectable selectable && selectable.Interactable)
-					selectable.Submit();
-				else if (widget != null)
-					Console.WriteLine(words[1] + " takes no click now");
+			case "click" when widget is KeyHint hint:
+				hint.Click();
 				break;
-			case "type":
-				if (Widget(shown, words[1]) is EditableSelectable field)
-					field.Text = string.Join(" ", words.Skip(2));
+			case "click" when widget is CustomSelectable selectable:
+				selectable.Submit();
 				break;
-			case "eye":
-				if (shown == createGame)
-					createGame.ShowPasswordToggle();
-				else
-					Console.WriteLine("the eye is on the create game screen only");
+			case "type" when widget is EditableSelectable field:
+				field.Text = string.Join(" ", words.Skip(2));
+				break;
+			case "eye" when shown == createGame:
+				createGame.ShowPasswordToggle();
 				break;
 			case "key":
 				manager.MappingController.Send(Enum.Parse<InputAction>(words[1], true), Enum.Parse<InputKeyActionType>(words[2], true));
@@ -136,74 +132,44 @@ public static class Program
 				row.Submit();
 				break;
 			default:
-				Console.WriteLine("unknown command: " + words[0]);
+				Console.WriteLine("nothing to do for: " + string.Join(" ", words));
 				break;
 		}
 		return 0;
 	}
 
-	private static object Widget(MainMenuUIBehaviour shown, string name)
-	{
-		var widget = shown == null ? null : Field(shown, name);
-		if (widget == null)
-			Console.WriteLine($"nothing named {name} on the shown screen");
-		return widget;
-	}
-
 	private static void Show(MainMenuManager manager, MainMenuUIBehaviour shown)
 	{
-		if (shown == null)
+		var state = Field(manager, "m_State");
+		Console.WriteLine("state: " + (state ?? "main menu"));
+		if (state is MenuStateCode.Lobby && SteamMatchmaking.Lobbies.Count > 0)
+			Console.WriteLine($"lobby: {SteamMatchmaking.Lobbies.Last().Type}, " + string.Join(", ", SteamMatchmaking.Lobbies.Last().Data));
+		foreach (var field in shown?.GetType().GetFields(k_Fields).Where(f => f.IsDefined(typeof(SerializeField))) ?? new FieldInfo[0])
 		{
-			Console.WriteLine("state: " + (Field(manager, "m_State") ?? "main menu"));
-			if (Field(manager, "m_State") is MenuStateCode.Lobby && SteamMatchmaking.Lobbies.Count > 0)
+			var value = field.GetValue(shown);
+			var text = value switch
 			{
-				var lobby = SteamMatchmaking.Lobbies.Last();
-				Console.WriteLine($"lobby {SteamMatchmaking.Lobbies.Count}: {lobby.Type}, " + string.Join(", ", lobby.Data.Select(d => $"{d.Key} {d.Value}")));
-			}
-			return;
-		}
-		Console.WriteLine("state: " + shown.GetType().Name);
-		foreach (var field in shown.GetType().GetFields(k_Fields).Where(f => f.IsDefined(typeof(SerializeField))))
-		{
-			var text = Describe(field.GetValue(shown));
-			if (text != null)
+				Text label => label.text,
+				Image image => "sprite " + image.sprite?.name,
+				GameObject gameObject => gameObject.activeSelf ? "active" : "inactive",
+				Toggle toggle => toggle.IsOn ? "on" : "off",
+				EditableSelectable input => $"\"{input.Text}\", {((InputField)Field(input, "m_InputField")).contentType}",
+				CustomSelectable selectable => selectable.GetComponent<Text>()?.text,
+				RectTransform rect => "rotation z " + rect.localRotation.eulerAngles.z.ToString(CultureInfo.InvariantCulture),
+				_ => "-"
+			};
+			if (value is CustomSelectable { Interactable: false })
+				text += " (not interactable)";
+			if (!(value is Sprite || value is KeyHint))
 				Console.WriteLine($"  {field.Name}: {text}");
 		}
 	}
 
-	private static string Describe(object widget)
-	{
-		switch (widget)
-		{
-			case Text text:
-				return text.text ?? string.Empty;
-			case Image image:
-				return "sprite " + image.sprite.name;
-			case GameObject gameObject:
-				return gameObject.activeSelf ? "active" : "inactive";
-			case Toggle toggle:
-				return Usable(toggle, toggle.IsOn ? "on" : "off");
-			case EditableSelectable field:
-				return Usable(field, $"\"{field.Text}\", {((InputField)Field(field, "m_InputField")).contentType}");
-			case CustomSelectable selectable:
-				return Usable(selectable, selectable.GetComponent<Text>()?.text);
-			case RectTransform rect:
-				return "rotation z " + rect.localRotation.eulerAngles.z.ToString(CultureInfo.InvariantCulture);
-			default:
-				return null;
-		}
-	}
-
-	private static string Usable(CustomSelectable selectable, string text)
-	{
-		return $"{text} ({(selectable.Interactable ? "" : "not ")}interactable)".TrimStart();
-	}
-
 	private static string Describe(NetManager.HostConfig config)
 	{
-		var info = config is NetManager.HostNewConfig newConfig ? newConfig.GameInfo : ((NetManager.HostLoadConfig)config).SaveInfo;
-		var text = $"start {config.GetType().Name}: user {config.Username}, name \"{info.ServerName}\", password \"{info.ServerPassword}\","
-			+ $" {info.GameMode}, {info.ServerVisibility}, friendly fire {info.FriendlyFire}, seed {info.Seed}";
-		return info is KVSSaveInfo save ? text + $", save {save.GameID} at {save.Progress}%" : text;
+		var info = (config as NetManager.HostNewConfig)?.GameInfo ?? ((NetManager.HostLoadConfig)config).SaveInfo;
+		return $"start {config.GetType().Name}: user {config.Username}, name \"{info.ServerName}\", password \"{info.ServerPassword}\", "
+			+ $"{info.GameMode}, {info.ServerVisibility}, friendly fire {info.FriendlyFire}, seed {info.Seed}"
+			+ (info is KVSSaveInfo save ? $", save {save.GameID} at {save.Progress}%" : string.Empty);
 	}
 }

@@ -9,9 +9,6 @@ namespace BrandNewUI
 
 		public bool Interactable { get; set; } = true;
 
-		/// <summary>
-		/// The host's click or the pad's submit.
-		/// </summary>
 		public void Submit()
 		{
 			if (Interactable)

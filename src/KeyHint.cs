@@ -15,9 +15,6 @@ namespace BrandNewUI
 			m_MappingController = mappingController;
 		}
 
-		/// <summary>
-		/// A mouse click on the hint acts as if its key were pressed.
-		/// </summary>
 		public void Click()
 		{
 			m_MappingController.Send(m_Action, InputKeyActionType.Down);

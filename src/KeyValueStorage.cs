@@ -37,9 +37,6 @@ namespace KeyValueStorage
 		public DateTime LastWriteTime { get; }
 		public PlayerId PlayerID { get; }
 		public string FilePath { get; }
-		/// <summary>
-		/// Percent.
-		/// </summary>
 		public int Progress { get; }
 
 		public KVSSaveInfo(string gameID, string serverName, string serverPassword, RegionMM region,

@@ -9,9 +9,6 @@ using static BrandNewUI.LobbyServerList;
 
 namespace BrandNewUI
 {
-	/// <summary>
-	/// Starts the menu: makes the input mapping, inits the screens and switches between them.
-	/// </summary>
 	public class MainMenuManager : MonoBehaviour
 	{
 		[SerializeField] private CreateGame m_CreateGame;
@@ -31,9 +28,6 @@ namespace BrandNewUI
 			m_Loading.Init(this, ChangeState, Back);
 		}
 
-		/// <summary>
-		/// Lobby has no screen in this menu: entering it only hides the current one.
-		/// </summary>
 		public void ChangeState(MenuStateCode state)
 		{
 			Screen(m_State)?.gameObject.SetActive(false);

@@ -7,8 +7,7 @@ using Tools.MappingInputSystem.NetworkMessaging;
 namespace BrandNewUI
 {
 	/// <summary>
-	/// The base of the menu screens. Init must run before the first enable, as it hands over the
-	/// manager's MappingController and makes the cancel mapping.
+	/// Init must run before the first enable: it hands over the manager's MappingController.
 	/// </summary>
 	[RequireComponent(typeof(CustomSelectableRoot))]
 	public class MainMenuUIBehaviour : MonoBehaviour
@@ -27,7 +26,11 @@ namespace BrandNewUI
 			Root.MappingController = mainMenuManager.MappingController;
 			CancelMapping = new MappingSet("Cancel", new Dictionary<InputAction, Action<InputKeyActionType>>
 			{
-				[InputAction.Cancel] = OnCancel
+				[InputAction.Cancel] = type =>
+				{
+					if (type == InputKeyActionType.Down)
+						BackAction();
+				}
 			});
 		}
 
@@ -39,12 +42,6 @@ namespace BrandNewUI
 		protected virtual void OnDisable()
 		{
 			Root.MappingController.UnregisterMapping(CancelMapping);
-		}
-
-		private void OnCancel(InputKeyActionType type)
-		{
-			if (type == InputKeyActionType.Down)
-				BackAction();
 		}
 	}
 }

@@ -29,16 +29,10 @@ namespace Tools.MappingInputSystem.NetworkMessaging
 		}
 	}
 
-	/// <summary>
-	/// The one way input reaches the menu: an action goes to every registered set that maps it.
-	/// </summary>
 	public class MappingController
 	{
 		private readonly List<MappingSet> m_Sets = new List<MappingSet>();
 
-		/// <summary>
-		/// Set while a field is being edited, so that typing fires no menu key.
-		/// </summary>
 		public bool Held { get; set; }
 
 		public void RegisterMapping(MappingSet set)

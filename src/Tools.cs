@@ -15,18 +15,12 @@ namespace Tools
 			["Interface:Loading"] = "Loading"
 		};
 
-		/// <summary>
-		/// The text for a key in the language table; an unknown key comes back as itself.
-		/// </summary>
 		public static string T(this string key)
 		{
 			return s_English.TryGetValue(key, out var text) ? text : key;
 		}
 	}
 
-	/// <summary>
-	/// Calls the action on the first Update, then each time the period has gone by in frame time.
-	/// </summary>
 	public class PeriodicUpdater
 	{
 		private readonly Action m_Action;
@@ -44,7 +38,7 @@ namespace Tools
 		{
 			m_Elapsed += Time.deltaTime;
 			if (m_Elapsed < m_Period) return;
-			m_Elapsed -= m_Period;
+			m_Elapsed = 0;
 			m_Action();
 		}
 	}

@@ -2,9 +2,6 @@ using KeyValueStorage;
 
 namespace Transport
 {
-	/// <summary>
-	/// The configs that the game's network server hosts from; the server itself is not in this code.
-	/// </summary>
 	public class NetManager
 	{
 		public abstract class HostConfig

@@ -31,7 +31,7 @@ namespace Steamworks
 
 	public static class SteamFriends
 	{
-		public static string PersonaName { get; set; } = string.Empty;
+		public static string PersonaName { get; set; }
 
 		public static string GetPersonaName() => PersonaName;
 	}

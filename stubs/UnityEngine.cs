@@ -7,7 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	[AttributeUsage(AttributeTargets.Field)]
 	public class SerializeField : Attribute
 	{
 	}
@@ -23,7 +22,7 @@ namespace UnityEngine
 	{
 	}
 
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute
 	{
 		public Type Type { get; }
@@ -124,13 +123,6 @@ namespace UnityEngine
 	public struct Vector3
 	{
 		public float x, y, z;
-
-		public Vector3(float x, float y, float z)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = z;
-		}
 	}
 
 	public struct Quaternion
@@ -139,7 +131,7 @@ namespace UnityEngine
 
 		public Vector3 eulerAngles { get; private set; }
 
-		public static Quaternion Euler(float x, float y, float z) => new Quaternion { eulerAngles = new Vector3(Wrap(x), Wrap(y), Wrap(z)) };
+		public static Quaternion Euler(float x, float y, float z) => new Quaternion { eulerAngles = new Vector3 { x = Wrap(x), y = Wrap(y), z = Wrap(z) } };
 
 		private static float Wrap(float angle) => (angle % 360f + 360f) % 360f;
 	}

@@ -138,6 +138,7 @@ public class MenuTests
 		Click("m_StartButton");
 		Assert.Equal(("k_EResultNoConnection", "m_FailSprite", true), (Widget<Text>("m_MainText").text, Sprite("m_MainImage"), Active("m_KeyHintRoot")));
 		((KeyHint)Program.Field(Loading, "m_BackHint")).Click();
+		Key(InputAction.Cancel, InputKeyActionType.Down);
 		Assert.True(Form.gameObject.activeSelf && Widget("m_StartButton").Interactable);
 	}
 

@@ -52,6 +52,7 @@ public static class Program
 	{
 		var manager = LoadScene();
 		manager.OnStartGame += config => Console.WriteLine(Describe(config));
+		Console.WriteLine("Main menu loaded; type commands (README.md), one a line.");
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
@@ -70,7 +71,7 @@ public static class Program
 
 	public static void Frame(MainMenuManager manager, float seconds)
 	{
-		UnityEngine.Time.deltaTime = seconds;
+		Time.deltaTime = seconds;
 		foreach (var screen in Screens(manager).Where(s => s.gameObject.activeSelf).ToList())
 			screen.gameObject.SendMessage("Update");
 	}

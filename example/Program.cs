@@ -13,9 +13,6 @@ using Tools.MappingInputSystem.NetworkMessaging;
 using Transport;
 using static BrandNewUI.LobbyServerList;
 
-/// <summary>
-/// Does Unity's part for the main menu: loads the scene, then runs a frame after each command read.
-/// </summary>
 public static class Program
 {
 	private const BindingFlags k_Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;

@@ -6,9 +6,6 @@ using Tools.MappingInputSystem.NetworkMessaging;
 
 namespace BrandNewUI
 {
-	/// <summary>
-	/// Init must run before the first enable: it hands over the manager's MappingController.
-	/// </summary>
 	[RequireComponent(typeof(CustomSelectableRoot))]
 	public class MainMenuUIBehaviour : MonoBehaviour
 	{

@@ -257,24 +257,24 @@ namespace BrandNewUI
 			ShowPassword = !ShowPassword;
 		}
 
-		private void OnExtremeModeSubmited(CustomSelectable a)
+		private void OnExtremeModeSubmited(CustomSelectable selectable)
 		{
 			SelectedGameMode = GameMode.Norm;
 		}
-		private void OnNormalModeSubmited(CustomSelectable a)
+		private void OnNormalModeSubmited(CustomSelectable selectable)
 		{
 			SelectedGameMode = GameMode.EZ;
 		}
 
-		private void OnSoloSubmited(CustomSelectable a)
+		private void OnSoloSubmited(CustomSelectable selectable)
 		{
 			SelectedVisibility = ServerVisibility.Private;
 		}
-		private void OnFriendsSubmited(CustomSelectable a)
+		private void OnFriendsSubmited(CustomSelectable selectable)
 		{
 			SelectedVisibility = ServerVisibility.Friends;
 		}
-		private void OnPublicSubmited(CustomSelectable a)
+		private void OnPublicSubmited(CustomSelectable selectable)
 		{
 			SelectedVisibility = ServerVisibility.Public;
 		}
@@ -283,7 +283,7 @@ namespace BrandNewUI
 		/// The button is disabled to block repeated submits and is enabled again by OnEnable. The
 		/// pad quick start path does not disable it.
 		/// </summary>
-		private void OnCreateLobbySubmited(CustomSelectable a)
+		private void OnCreateLobbySubmited(CustomSelectable selectable)
 		{
 			m_StartButton.Interactable = false;
 			CreateLobbyOrLoadGame();

@@ -157,7 +157,7 @@ namespace BrandNewUI
 				if (!value) SelectedVisibility = ServerVisibility.Private;
 			}
 		}
-		private KeyValueStorage.KVSSaveInfo m_CurrentSave;
+		private KVSSaveInfo m_CurrentSave;
 		private MappingSet m_PadQuickStartMappings;
 
 		#endregion
